@@ -22,7 +22,8 @@ namespace Seldatec.Grover
 		public DemoMain(string filename)
 		{
 			graphics = new GraphicsDeviceManager(this);
-			Content.RootDirectory = "Content";
+			baseDir = filename;
+			Content.RootDirectory = System.IO.Path.Combine(baseDir, "Content");
 
 			// A failing timeline load leaves script null, which makes Initialize exit.
 			try

@@ -153,6 +153,7 @@ namespace Seldatec.Grover
                     if (scene.GotoScenePtr >= 0)
                     {
                         PseudoGameTime.Change(m_scenes[scene.GotoScenePtr].StartTime);
+                        m_scenePointer = scene.GotoScenePtr;
 
                         foreach (var s in m_scenes)
                         {

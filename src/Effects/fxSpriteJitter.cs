@@ -3,6 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Seldatec.Grover.Sprites;
 
 namespace Seldatec.Grover.Effects
 {

@@ -51,8 +51,9 @@ namespace Seldatec.Grover.Effects
 
         public override void Start(EffectClock clock)
         {
-            // Only the index resets. Direction and nextTick keep their old values across restarts.
             index = 0;
+            direction = true;
+            nextTick = 0;
         }
 
         public override void Restart(EffectClock clock)

@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Grover.Tests
+{
+    /// <summary>
+    /// The program itself, started as a user starts it, on a demo folder made for the test.
+    /// </summary>
+    public class ProgramTests
+    {
+        /// <summary>
+        /// Writes a content file in the form the content builder gives: the readers it names, then
+        /// the asset.
+        /// </summary>
+        public static void WriteXnb(string path, string[] readers, Action<BinaryWriter> asset)
+        {
+            var body = new MemoryStream();
+            var writer = new BinaryWriter(body);
+            writer.Write7BitEncodedInt(readers.Length);
+            foreach (string reader in readers)
+            {
+                writer.Write(reader);
+                writer.Write(0);
+            }
+            writer.Write7BitEncodedInt(0);
+            writer.Write7BitEncodedInt(1);
+            asset(writer);
+            using (var file = new BinaryWriter(File.Create(path)))
+            {
+                file.Write("XNBd"u8.ToArray());
+                file.Write((byte)5);
+                file.Write((byte)0);
+                file.Write((int)body.Length + 10);
+                file.Write(body.ToArray());
+            }
+        }
+
+        static Process Start(string timeline)
+        {
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            Directory.CreateDirectory(Path.Combine(folder, "Content"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Content", "debug.xnb"), Path.Combine(folder, "Content", "debug.xnb"));
+            WriteXnb(Path.Combine(folder, "Content", "timeline.xnb"), new[] { "Microsoft.Xna.Framework.Content.StringReader" }, w => w.Write(timeline));
+            var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Grover.dll"), folder })
+            {
+                RedirectStandardError = true
+            };
+            return Process.Start(start);
+        }
+
+        [Fact]
+        public void ShowEndsByItself()
+        {
+            using Process demo = Start("title Test\nscreen 160 120\nscene 1\neffect bgfade\nstart-color=#000000\nend-color=#ffffff\neffect fxrender");
+            string errors = demo.StandardError.ReadToEndAsync().Result;
+            Assert.True(demo.WaitForExit(30000));
+            Assert.Equal(0, demo.ExitCode);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void BadTimelineIsReported()
+        {
+            using Process demo = Start("scene 1\nnot a statement");
+            Assert.True(demo.WaitForExit(30000));
+            string errors = demo.StandardError.ReadToEnd();
+            Assert.Contains("Grover FAIL!", errors);
+            Assert.Contains("line 2: not a statement", errors);
+        }
+    }
+}
