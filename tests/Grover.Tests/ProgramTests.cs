@@ -37,16 +37,30 @@ namespace Grover.Tests
             }
         }
 
-        static Process Start(string timeline)
+        /// <summary>
+        /// Starts the program on a folder that holds the timeline and the tests' built content.
+        /// Where a sound file is named, OpenAL records what plays into it.
+        /// </summary>
+        public static Process Start(string timeline, string soundFile = null)
         {
             string folder = Directory.CreateTempSubdirectory().FullName;
             Directory.CreateDirectory(Path.Combine(folder, "Content"));
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Content", "debug.xnb"), Path.Combine(folder, "Content", "debug.xnb"));
+            foreach (string built in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Content"), "*.xnb"))
+            {
+                File.Copy(built, Path.Combine(folder, "Content", Path.GetFileName(built)));
+            }
             WriteXnb(Path.Combine(folder, "Content", "timeline.xnb"), new[] { "Microsoft.Xna.Framework.Content.StringReader" }, w => w.Write(timeline));
             var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Grover.dll"), folder })
             {
                 RedirectStandardError = true
             };
+            if (soundFile != null)
+            {
+                File.WriteAllText(Path.Combine(folder, "alsoft.conf"),
+                    "[general]\ndrivers=wave\nchannels=mono\nsample-type=int16\n[wave]\nfile=" + soundFile + "\n");
+                start.Environment.Remove("ALSOFT_DRIVERS");
+                start.Environment["ALSOFT_CONF"] = Path.Combine(folder, "alsoft.conf");
+            }
             return Process.Start(start);
         }
 
