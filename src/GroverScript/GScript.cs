@@ -12,6 +12,10 @@ namespace Seldatec.Grover.GroverScript
     {
         private List<GScene> m_scenes = new List<GScene>();
 
+        // The scene and the effect that the following lines apply to, while parsing.
+        private GScene m_scene;
+        private GEffectNode m_effect;
+
         public string ScreenTitle { get; private set; }
         public int ScreenWidth { get; private set; }
         public int ScreenHeight { get; private set; }
@@ -47,9 +51,6 @@ namespace Seldatec.Grover.GroverScript
             GVars.SetWidth(ScreenWidth);
             GVars.SetHeight(ScreenHeight);
         }
-
-        private GScene m_scene;
-        private GEffectNode m_effect;
 
         private void ParseLine(string line)
         {

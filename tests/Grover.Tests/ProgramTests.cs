@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Grover.Tests
@@ -14,7 +15,7 @@ namespace Grover.Tests
         /// Writes a content file in the form the content builder gives: the readers it names, then
         /// the asset.
         /// </summary>
-        public static void WriteXnb(string path, string[] readers, Action<BinaryWriter> asset)
+        internal static void WriteXnb(string path, string[] readers, Action<BinaryWriter> asset)
         {
             var body = new MemoryStream();
             var writer = new BinaryWriter(body);
@@ -41,7 +42,7 @@ namespace Grover.Tests
         /// Starts the program on a folder that holds the timeline and the tests' built content.
         /// Where a sound file is named, OpenAL records what plays into it.
         /// </summary>
-        public static Process Start(string timeline, string soundFile = null)
+        internal static Process Start(string timeline, string soundFile = null)
         {
             string folder = Directory.CreateTempSubdirectory().FullName;
             Directory.CreateDirectory(Path.Combine(folder, "Content"));
@@ -65,13 +66,13 @@ namespace Grover.Tests
         }
 
         [Fact]
-        public void ShowEndsByItself()
+        public async Task ShowEndsByItself()
         {
             using Process demo = Start("title Test\nscreen 160 120\nscene 1\neffect bgfade\nstart-color=#000000\nend-color=#ffffff\neffect fxrender");
-            string errors = demo.StandardError.ReadToEndAsync().Result;
+            Task<string> errors = demo.StandardError.ReadToEndAsync();
             Assert.True(demo.WaitForExit(30000));
             Assert.Equal(0, demo.ExitCode);
-            Assert.Equal("", errors);
+            Assert.Equal("", await errors);
         }
 
         [Fact]
