@@ -91,28 +91,12 @@ public class BuildEffects : Microsoft.Build.Utilities.Task
         w.Write(scalars.Count + textures.Count);
         foreach (Match scalar in scalars)
         {
-            w.Write((byte)0);
-            w.Write((byte)(scalar.Groups[2].Success ? 2 : 3));
-            w.Write(scalar.Groups[1].Value);
-            w.Write("");
-            w.Write(0);
-            w.Write((byte)1);
-            w.Write((byte)1);
-            w.Write(0);
-            w.Write(0);
+            WriteParameter(w, 0, (byte)(scalar.Groups[2].Success ? 2 : 3), scalar.Groups[1].Value, 1);
             w.Write(0f);
         }
         foreach (Match texture in textures)
         {
-            w.Write((byte)3);
-            w.Write((byte)7);
-            w.Write(texture.Groups[1].Value);
-            w.Write("");
-            w.Write(0);
-            w.Write((byte)0);
-            w.Write((byte)0);
-            w.Write(0);
-            w.Write(0);
+            WriteParameter(w, 3, 7, texture.Groups[1].Value, 0);
         }
 
         // One technique of one pass: no vertex shader of its own (SpriteBatch's stays bound),
@@ -130,6 +114,23 @@ public class BuildEffects : Microsoft.Build.Utilities.Task
         w.Write(false);
         w.Write(0x5846474D);
         return mgfx.ToArray();
+    }
+
+    /// <summary>
+    /// A parameter's class (0 scalar, 3 object), type (2 int, 3 float, 7 texture), name, no
+    /// semantic or annotations, size rows by columns, no elements or members.
+    /// </summary>
+    static void WriteParameter(BinaryWriter w, byte parameterClass, byte type, string name, byte size)
+    {
+        w.Write(parameterClass);
+        w.Write(type);
+        w.Write(name);
+        w.Write("");
+        w.Write(0);
+        w.Write(size);
+        w.Write(size);
+        w.Write(0);
+        w.Write(0);
     }
 
     static byte[] Xnb(byte[] mgfx)
