@@ -131,8 +131,8 @@ namespace Grover.Tests
             Gpu.Run(() =>
             {
                 var timeline = Load("effect sprite\nid=a\nfilename=red\npos=(20,15)\neffect sjitter\nid=a\nx-range=30\ny-range=30\nend=1");
-                Gpu.Frame(timeline, 0);
-                Vector2 moved = Gpu.Frame(timeline, 1).Center(Color.Red) - new Vector2(20, 15);
+                Vector2 start = Gpu.Frame(timeline, 0).Center(Color.Red);
+                Vector2 moved = Gpu.Frame(timeline, 1).Center(Color.Red) - start;
                 Assert.NotEqual(Vector2.Zero, moved);
                 Assert.InRange(moved.X, 0, 30);
                 Assert.InRange(moved.Y, 0, 30);
