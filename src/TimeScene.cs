@@ -175,6 +175,7 @@ namespace Seldatec.Grover
 			//draw sprites
 			Sprites.Render(sb);
 			sb.End();
+			sb.Dispose();
 
 			this.Graphics.GraphicsDevice.SetRenderTarget(null);
 

@@ -13,6 +13,10 @@ namespace Seldatec.Grover.Effects
     {
         string id;
         SpriteBase s;
+        /// <summary>
+        /// The texture made by the last Setup, freed when the next Setup replaces it.
+        /// </summary>
+        Texture2D ownTexture;
 
         bool startCentered = false;
         public override string Name
@@ -70,7 +74,9 @@ namespace Seldatec.Grover.Effects
             }
 
             // A new texture is made on every Setup.
+            if (ownTexture != null) ownTexture.Dispose();
             Texture2D texture = new Texture2D(Graphics.GraphicsDevice, x, y);
+            ownTexture = texture;
 
             Color[] colors = new Color[x * y];
 
@@ -89,13 +95,16 @@ namespace Seldatec.Grover.Effects
 
             if ((blurframes > 0) && blurbool != false)
             {
-                if (exists)
+                if (exists && s is MotionblurImageSprite)
                 {
                     s.Location = Position;
                     (s as MotionblurImageSprite).Texture = texture;
                 }
                 else
                 {
+                    // A plain sprite under this id can't take motion blur, so it is replaced.
+                    if (exists) Sprites.Remove(id);
+                    exists = false;
                     s = new MotionblurImageSprite(texture, Position);
                 }
                 (s as MotionblurImageSprite).MotionBlurDetail = blurframes;
@@ -152,7 +161,9 @@ namespace Seldatec.Grover.Effects
         }
 
         public override void Dispose()
-        {}
+        {
+            if (ownTexture != null) ownTexture.Dispose();
+        }
 
         void CreateCircleTexture(ref Color[] data, int radius)
         {

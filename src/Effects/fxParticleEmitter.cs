@@ -27,6 +27,7 @@ namespace Seldatec.Grover.Effects
             public float scaling;
             public Color modColor;
             public ImageSprite targetSprite;
+            public string spriteId;
         }
         List<ParticleData> particles;
         Vector2 location;
@@ -36,6 +37,10 @@ namespace Seldatec.Grover.Effects
         float particleDistance;
         float particleMaxAge;
         float rotationAmount;
+        /// <summary>
+        /// The number in the next particle's sprite id, so no two live particles share an id.
+        /// </summary>
+        int nextSpriteId;
         /// <summary>
         /// A fixed seed gives the same burst every run.
         /// </summary>
@@ -73,6 +78,7 @@ namespace Seldatec.Grover.Effects
             }
 
             particles = new List<ParticleData>();
+            nextSpriteId = 0;
         }
 
         public override void Start(EffectClock clock)
@@ -105,7 +111,7 @@ namespace Seldatec.Grover.Effects
                 particle.accelaration = -particle.direction;
 
                 ImageSprite thisSprite;
-                string spriteId = GetSpriteId(i);
+                string spriteId = GetSpriteId(nextSpriteId++);
 
                 // Sprite ids are reused, so a sprite left from an earlier burst is reset here
                 // rather than added a second time.
@@ -125,6 +131,7 @@ namespace Seldatec.Grover.Effects
                 thisSprite.Visible = true;
 
                 particle.targetSprite = thisSprite;
+                particle.spriteId = spriteId;
                 particles.Add(particle);
             }
         }
@@ -144,9 +151,7 @@ namespace Seldatec.Grover.Effects
                 if (timeSpent > particle.maxAge)
                 {
                     particle.targetSprite.Visible = false;   
-                    // Ids come from the list index, so after an earlier removal the index may no
-                    // longer match the id the sprite was created with.
-                    Sprites.Remove(GetSpriteId(i));
+                    Sprites.Remove(particle.spriteId);
                     particles.RemoveAt(i);
                     continue;
                 }

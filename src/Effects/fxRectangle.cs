@@ -15,6 +15,10 @@ namespace Seldatec.Grover.Effects
         string id;
         SpriteBase s;
         /// <summary>
+        /// The texture made by the last Setup, freed when the next Setup replaces it.
+        /// </summary>
+        Texture2D ownTexture;
+        /// <summary>
         /// When pos is a centre keyword, the real position is set in Start from the viewport size.
         /// </summary>
         bool startCentered = false;
@@ -77,7 +81,9 @@ namespace Seldatec.Grover.Effects
             }
 
             // width and height must both be positive, or creating the texture fails.
+            if (ownTexture != null) ownTexture.Dispose();
             Texture2D t = new Texture2D(Graphics.GraphicsDevice, width, height);
+            ownTexture = t;
             Color[] c = new Color[width * height];
 
             for (int i = 0; i < c.Length; i++)
@@ -91,14 +97,18 @@ namespace Seldatec.Grover.Effects
             // ImageSprite is used.
             if (blurFrames > 0 && hasBlur != false)
             {
-                if (doUpdate == true)
+                if (doUpdate == true && s is MotionblurImageSprite)
                 {
-                    // A reused sprite is cast to the sprite type selected here, so an id that was
-                    // first created with the other blur setting would fail at this cast.
                     s.Location = pos;
                     ((MotionblurImageSprite)s).Texture = t;
                 }
-                else s = new MotionblurImageSprite(t, pos);
+                else
+                {
+                    // A plain sprite under this id can't take motion blur, so it is replaced.
+                    if (doUpdate == true) Sprites.Remove(id);
+                    doUpdate = false;
+                    s = new MotionblurImageSprite(t, pos);
+                }
 
                 ((MotionblurImageSprite)s).MotionBlurDetail = blurFrames;
                 ((MotionblurImageSprite)s).MotionBlurTrail = blurDelay;
@@ -148,6 +158,7 @@ namespace Seldatec.Grover.Effects
         }
         public override void Dispose()
         {
+            if (ownTexture != null) ownTexture.Dispose();
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Seldatec.Grover.Effects
 
         public override void PostProcess(EffectClock clock)
         {
-            // A new SpriteBatch is made on every PostProcess call.
+            // A new SpriteBatch is made, and disposed, on every PostProcess call.
             SpriteBatch batch = new SpriteBatch(Graphics.GraphicsDevice);
 
             // Immediate sort mode is needed so the pass applied below stays bound when the draw is
@@ -100,6 +100,7 @@ namespace Seldatec.Grover.Effects
             batch.Draw(Graphics.GetCurrentRenderTarget(), new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
             batch.End();
+            batch.Dispose();
         }
     }
 }

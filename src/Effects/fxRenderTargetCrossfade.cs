@@ -66,6 +66,7 @@ namespace Seldatec.Grover.Effects
             new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
             m_building.End();
+            m_building.Dispose();
         }
     }
 }

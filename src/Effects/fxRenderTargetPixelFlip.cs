@@ -121,6 +121,7 @@ namespace Seldatec.Grover.Effects
 			sb.Draw(Graphics.GetCurrentRenderTarget(), new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
 			sb.End();
+			sb.Dispose();
 		}
 	}
 }

@@ -50,6 +50,7 @@ namespace Seldatec.Grover.Effects
 
             batch.Draw(Graphics.GetAlternateRenderTarget(), new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
             batch.End();
+            batch.Dispose();
         }
 
 

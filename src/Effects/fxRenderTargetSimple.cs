@@ -42,13 +42,14 @@ namespace Seldatec.Grover.Effects
 
         public override void PostProcess(EffectClock clock)
         {
-            // A new SpriteBatch is built on each call.
+            // A new SpriteBatch is built, and disposed, on each call.
             var spriteBatch = new SpriteBatch(Graphics.GraphicsDevice);
             spriteBatch.Begin();
 
             spriteBatch.Draw(Graphics.GetCurrentRenderTarget(), new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
             spriteBatch.End();
+            spriteBatch.Dispose();
         }
     }
 }

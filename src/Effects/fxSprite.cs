@@ -82,13 +82,16 @@ namespace Seldatec.Grover.Effects
 				// plain image sprite is used.
 				if (blurDetail > 0 && spriteBlur != false)
 				{
-					if (update)
+					if (update && this.s is MotionblurImageSprite)
 					{
 						this.s.Location = pos;
 						((MotionblurImageSprite)this.s).Texture = t;
 					}
 					else
 					{
+						// A plain sprite under this id can't take motion blur, so it is replaced.
+						if (update) Sprites.Remove(this.id);
+						update = false;
 						this.s = new MotionblurImageSprite(t, pos);
 					}
 					((MotionblurImageSprite)this.s).MotionBlurDetail = blurDetail;

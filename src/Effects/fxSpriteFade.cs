@@ -116,9 +116,10 @@ namespace Seldatec.Grover.Effects
                         {
                             direction = false;                            
                         }
-                        else
+                        else if (currentStep > steps)
                         {
-                            // Without ping-pong the fade jumps back to startColor and repeats.
+                            // Without ping-pong the fade shows endColor for one step, then jumps
+                            // back to startColor and repeats.
                             currentStep = 0;
                             direction = true;
                         }                        

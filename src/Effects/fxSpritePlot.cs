@@ -76,9 +76,9 @@ namespace Seldatec.Grover.Effects
                     index--;
                 }
 
-                // The last point counts as the end. Without ping-pong the index wraps to 0, so the
-                // last point is never shown. With ping-pong it is shown and the direction
-                // reverses.
+                // The last point counts as the end. With ping-pong it is shown and the direction
+                // reverses. Without ping-pong it is shown and the index wraps to 0 on the next
+                // step.
                 if (index >= points.Length - 1)
                 {
                     if (pingpong == true)
@@ -86,7 +86,7 @@ namespace Seldatec.Grover.Effects
                         direction = false;
                         index = points.Length - 1;
                     }
-                    else
+                    else if (index > points.Length - 1)
                     {
                         index = 0;
                         direction = true;

@@ -127,14 +127,14 @@ namespace Seldatec.Grover.Effects
                     }
 
                     // With ping-pong, the step reaches steps (ratio 1) and then counts back down.
-                    // Without it, the step wraps to 0.
+                    // Without it, the step reaches steps and wraps to 0 on the next tick.
                     if (currentStep >= steps)
                     {
                         if (pingpong == true)
                         {
                             direction = false;
                         }
-                        else
+                        else if (currentStep > steps)
                         {
                             currentStep = 0;
                             direction = true;

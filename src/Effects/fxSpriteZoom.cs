@@ -90,8 +90,8 @@ namespace Seldatec.Grover.Effects
                 {
                     // Without "delay" the effect span is split evenly by steps. With no "steps"
                     // this divides by -1 and gives a negative delay, but the continuous branch
-                    // never reads it.
-                    delay = (EndTime - StartTime) / steps;
+                    // never reads it; steps=0 jumps to the end scale and needs no delay.
+                    delay = (steps == 0) ? 0 : (EndTime - StartTime) / steps;
                 }
 
                 if (GSParams.HasParameter("ping-pong"))
@@ -159,15 +159,15 @@ namespace Seldatec.Grover.Effects
                     }
 
                     // With ping-pong on, currentStep reaches steps (ratio 1.0) and then counts
-                    // down. Without it, the wrap to 0 happens here, so the end scale is never
-                    // shown in that mode.
+                    // down. Without it, currentStep reaches steps and wraps to 0 on the next
+                    // tick.
                     if (currentStep >= steps)
                     {
                         if (pingpong)
                         {
                             direction = false;
                         }
-                        else
+                        else if (currentStep > steps)
                         {
                             currentStep = 0;
                             direction = true;
@@ -186,8 +186,7 @@ namespace Seldatec.Grover.Effects
 
                     if (smoothStep)
                     {
-                        // Stepped ratio example: steps=4 gives 0, 0.25, 0.5, 0.75 (and 1.0 only
-                        // with ping-pong).
+                        // Stepped ratio example: steps=4 gives 0, 0.25, 0.5, 0.75, 1.0.
                         s.Scale = Vector2.SmoothStep(startScale, endScale, (float)currentStep / (float)steps);
                     }
                     else

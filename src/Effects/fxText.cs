@@ -66,8 +66,7 @@ namespace Seldatec.Grover.Effects
             string text = "";
             bool exists = false;
 
-            // An id already in Sprites is updated in place and not added again. Its existing type
-            // must match the cast chosen below.
+            // An id already in Sprites is updated in place and not added again.
             if (Sprites.Contains(id))
             {
                 s = this.Sprites[id];
@@ -90,16 +89,18 @@ namespace Seldatec.Grover.Effects
                 // TextSprite is used, and spacing applies only to that kind.
                 if((blurframes > 0) && (blurbool != false))
                 {
-                    if (exists)
+                    if (exists && s is MotionblurTextSprite)
                     {
-                        // An existing sprite is reused as a MotionblurTextSprite, so a plain
-                        // TextSprite with this id does not get its Text and Font set here.
                         s.Location = Position;
                         (s as MotionblurTextSprite).Text = text;
                         (s as MotionblurTextSprite).Font = font;
                     }
                     else
                     {
+                        // A plain TextSprite under this id can't take motion blur, so it is
+                        // replaced.
+                        if (exists) Sprites.Remove(id);
+                        exists = false;
                         s = new MotionblurTextSprite(font, text, Position);
                     }
                     (s as MotionblurTextSprite).MotionBlurDetail = blurframes;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -374,15 +375,21 @@ namespace Seldatec.Grover.GroverScript
                     step = GVars.EvalAsDouble(sects[1].ToLower().Replace("step", "").Replace("=", "").Trim());
                 }
 
+                // A step of zero or less would never reach the end.
+                if (step <= 0 && start <= end)
+                {
+                    throw new ApplicationException("Syntax Error. Loop step must be above zero: " + src);
+                }
+
                 List<double> results = new List<double>();
-                // The end value is inclusive. For example, 0->200 with step 1 gives 201 values. A
-                // step of zero or less never ends. Because the counter is a double, fractional
-                // steps can drift and miss the end value.
+                // The end value is inclusive. For example, 0->200 with step 1 gives 201 values.
+                // Because the counter is a double, fractional steps can drift and miss the end
+                // value.
                 for (double i = start; i <= end; i = i + step)
                 {
                     // The loop variable is written into GVars as a string before each evaluation,
                     // and it keeps its last value after the loop ends.
-                    GVars.Add(varName, i.ToString());
+                    GVars.Add(varName, i.ToString(CultureInfo.InvariantCulture));
                     results.Add(GVars.EvalAsDouble(actPart));
                 }
                 return results;
@@ -412,7 +419,7 @@ namespace Seldatec.Grover.GroverScript
         /// <summary>
         /// Pretty prints the contents of this GParameter
         /// </summary>
-        public string  ToString()
+        public override string  ToString()
         {
             Dictionary<string, string>.Enumerator _i = m_Commands.GetEnumerator();
             string dbg = "";

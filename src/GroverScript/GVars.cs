@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LoreSoft.MathExpressions;
 
 namespace Seldatec.Grover.GroverScript
@@ -16,8 +17,9 @@ namespace Seldatec.Grover.GroverScript
 
         public static void Add(string variableName, string value)
         {
-            // Throws if the value is not a plain number; expressions are not accepted here.
-            double new_value = double.Parse(value.Trim());
+            // Throws if the value is not a plain number; expressions are not accepted here. The
+            // decimal point is '.' whatever the system's culture, as in expressions.
+            double new_value = double.Parse(value.Trim(), CultureInfo.InvariantCulture);
 
             // Adding a name that already exists overwrites its value instead of failing.
             if (eval.Variables.ContainsKey(variableName) == true)
@@ -66,11 +68,11 @@ namespace Seldatec.Grover.GroverScript
         {
             string src_dyn = src;
             // Plain text replacement, so a variable name that begins with "$width" or "$height" is
-            // rewritten too. The numbers are formatted with the current culture.
+            // rewritten too. The random fraction is written with '.', which the evaluator reads.
             src_dyn = src_dyn.Replace("$width", width.ToString());
             src_dyn = src_dyn.Replace("$height", height.ToString());
             // Each evaluation draws a new random value in [0, 1).
-            src_dyn = src_dyn.Replace("$random", GetNextRandom().ToString());
+            src_dyn = src_dyn.Replace("$random", GetNextRandom().ToString(CultureInfo.InvariantCulture));
 
             return eval.Evaluate(src_dyn);
         }

@@ -129,12 +129,12 @@ namespace Seldatec.Grover.Sprites
         }
 
         /// <summary>
-        /// Deletes a sprite with an id from the id lookup table
+        /// Deletes a sprite with an id from the id lookup table and the draw list
         /// </summary>
         public void Remove(string id)
         {
-            // Only the id entry is removed. The sprite stays in the draw list and is still
-            // rendered while Visible is true.
+            SpriteBase sprite;
+            if (d_sprites.TryGetValue(id, out sprite)) ll_sprites.Remove(sprite);
             d_sprites.Remove(id);
         }
     }

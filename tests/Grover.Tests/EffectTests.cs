@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Seldatec.Grover;
+using Seldatec.Grover.GroverScript;
+using Seldatec.Grover.Sprites;
 using Xunit;
 
 namespace Grover.Tests
@@ -108,6 +111,13 @@ namespace Grover.Tests
                 Assert.Equal(new Vector2(50, 40), frame.Center(Color.Red), Px);
                 // start-scale 1 to end-scale 3 at ratio 0.2: 8 pixels wide becomes 11.
                 Assert.InRange(frame.Count(c => c.R > 128), 100, 144);
+
+                // One step without ping-pong reaches the end offset and the end scale.
+                timeline = Load("effect sprite\nid=a\nfilename=red\npos=(20,30)\neffect sswing\nid=a\nstart-off=(0,0)\nend-off=(10,0)\nsteps=1\ndelay=1\n"
+                    + "effect szoom\nid=a\nstart-scale=(1,1)\nend-scale=(2,2)\nsteps=1\ndelay=1");
+                frame = Gpu.Frame(timeline, 0.6);
+                Assert.Equal(new Vector2(30, 30), frame.Center(Color.Red), Px);
+                Assert.InRange(frame.Count(c => c.R > 128), 225, 289);
             });
         }
 
@@ -119,7 +129,8 @@ namespace Grover.Tests
                 var timeline = Load("effect sprite\nid=a\nfilename=red\npos=(40,50)\neffect splot\nid=a\ndelay=1\npoints=(10:30:50:70,20:20:20:20)");
                 Assert.Equal(new Vector2(30, 20), Gpu.Frame(timeline, 0.1).Center(Color.Red), Px);
                 Assert.Equal(new Vector2(50, 20), Gpu.Frame(timeline, 0.6).Center(Color.Red), Px);
-                Assert.Equal(new Vector2(10, 20), Gpu.Frame(timeline, 1.1).Center(Color.Red), Px);
+                Assert.Equal(new Vector2(70, 20), Gpu.Frame(timeline, 1.1).Center(Color.Red), Px);
+                Assert.Equal(new Vector2(10, 20), Gpu.Frame(timeline, 1.6).Center(Color.Red), Px);
                 timeline.Reset();
                 Assert.Equal(new Vector2(30, 20), Gpu.Frame(timeline, 0.1).Center(Color.Red), Px);
             });
@@ -146,6 +157,12 @@ namespace Grover.Tests
             {
                 var timeline = Load("effect sprite\nid=a\nfilename=white\npos=(40,30)\neffect sfade\nid=a\nstart-color=#ffffff\nend-color=#000000\nend=2");
                 Gpu.Near(new Color(128, 128, 128), Gpu.Frame(timeline, 1).At(40, 30));
+
+                // Stepped without ping-pong: half, then the end colour, then back to the start.
+                timeline = Load("effect sprite\nid=a\nfilename=white\npos=(40,30)\neffect sfade\nid=a\nstart-color=#ffffff\nend-color=#000000\nsteps=2\ndelay=1");
+                Gpu.Near(new Color(128, 128, 128), Gpu.Frame(timeline, 0.6).At(40, 30));
+                Gpu.Near(Color.Black, Gpu.Frame(timeline, 1.1).At(40, 30));
+                Gpu.Near(Color.White, Gpu.Frame(timeline, 1.6).At(40, 30));
             });
         }
 
@@ -159,6 +176,63 @@ namespace Grover.Tests
                 Color[] frame = Gpu.Frame(timeline, 0.3);
                 Assert.Contains(Enumerable.Range(0, frame.Length), i => frame[i].R > 20 && Math.Abs(i % Gpu.Width - 40) > 4);
                 Assert.Equal(0, Gpu.Frame(timeline, 1.5).Count(c => c.R > 0));
+            });
+        }
+
+        [Fact]
+        public void BlurReplacesAPlainSpriteOfTheSameId()
+        {
+            Gpu.Run(() =>
+            {
+                const string blur = "blur=true\nblur-frames=4\nblur-delay=3\n";
+                string rect = "effect rect\nid=r\npos=(10,10)\nwidth=6\nheight=6\ncolor=#00ff00\n";
+                string circle = "effect circle\nid=c\npos=(70,10)\nradius=4\ncolor=#0000ff\n";
+                string sprite = "effect sprite\nid=s\nfilename=red\npos=(10,50)\n";
+                string text = "effect text\nid=t\ntext=I\nfont=debug\npos=(60,45)\n";
+                var timeline = Load(rect + rect + blur + circle + circle + blur + sprite + sprite + blur + text + text + blur);
+                Color[] frame = Gpu.Frame(timeline, 0.5);
+                Gpu.Near(Color.Lime, frame.At(10, 10));
+                Gpu.Near(Color.Blue, frame.At(70, 10));
+                Gpu.Near(Color.Red, frame.At(10, 50));
+                Assert.Contains(Enumerable.Range(0, frame.Length), i => frame[i].B > 128 && i % Gpu.Width > 50 && i / Gpu.Width > 35);
+            });
+        }
+
+        [Fact]
+        public void ExpiredParticlesLeaveTheSpriteTable()
+        {
+            Gpu.Run(() =>
+            {
+                var scene = new TimeScene { EndTime = 3000000, Graphics = new GGraphics(Gpu.Manager, Gpu.Width, Gpu.Height) };
+                var node = new GScript("scene 3\neffect particle\nid=p\nfilename=white\npos=(40,30)\ncount=30\ndensity=20\nage=1").Scenes[0].Effects[0];
+                scene.Events.Add(new EffectFactory(scene.Graphics, Gpu.Content).Create(node, scene));
+                for (int t = 0; t <= 20; t++)
+                {
+                    PseudoGameTime.Change(t * 50000);
+                    scene.Update();
+                }
+                Assert.All(Enumerable.Range(0, 30), i => Assert.False(scene.Sprites.Contains("p__" + i)));
+            });
+        }
+
+        [Fact]
+        public void RemovedSpriteIsNoLongerDrawn()
+        {
+            Gpu.Run(() =>
+            {
+                var sprites = new SpriteTable();
+                var texture = Gpu.Content.Load<Texture2D>("red");
+                sprites.Add("a", new ImageSprite(texture, new Vector2(20, 20)) { Visible = true });
+                sprites.Remove("a");
+                var batch = new SpriteBatch(Gpu.Manager.GraphicsDevice);
+                Gpu.Manager.GraphicsDevice.Clear(Color.Black);
+                batch.Begin();
+                sprites.Render(batch);
+                batch.End();
+                batch.Dispose();
+                var frame = new Color[Gpu.Width * Gpu.Height];
+                Gpu.Manager.GraphicsDevice.GetBackBufferData(frame);
+                Gpu.Near(Color.Black, frame.At(20, 20));
             });
         }
 

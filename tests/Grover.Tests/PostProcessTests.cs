@@ -1,5 +1,8 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Grover.Tests
@@ -91,6 +94,39 @@ namespace Grover.Tests
                 var across = Square("effect fxwiggle\nspeed=1\nstyle=1\namplitude-x=60\namplitude-y=60\nradians-x=6\nradians-y=6");
                 Color[] frame = Gpu.Frame(across, 0.1);
                 Assert.All(Enumerable.Range(0, Gpu.Width), x => Assert.Equal(frame.At(x, 5), frame.At(x, 15)));
+            });
+        }
+
+        /// <summary>
+        /// The graphics resources the device keeps track of: one SpriteBatch adds several.
+        /// </summary>
+        static int Resources()
+        {
+            FieldInfo field = typeof(GraphicsDevice).GetField("_resources", BindingFlags.NonPublic | BindingFlags.Instance);
+            return ((IList)field.GetValue(Gpu.Manager.GraphicsDevice)).Count;
+        }
+
+        [Fact]
+        public void FramesFreeTheirSpriteBatches()
+        {
+            Gpu.Run(() =>
+            {
+                foreach (string effect in new[] { "effect fxrender", "effect fxwiggle\nspeed=1\namplitude-x=60\nradians-x=6", "effect fxflip", "effect fxblurbloom" })
+                {
+                    var timeline = Square(effect);
+                    Gpu.Frame(timeline, 0.1);
+                    int before = Resources();
+                    Gpu.Frame(timeline, 0.2);
+                    Assert.Equal(before, Resources());
+                }
+                foreach (string transition in new[] { "effect fxcrossfade", "effect fxradialblur", "effect fxshader\nfx=transitionPostProcess\ntexturefilename=mask" })
+                {
+                    var timeline = RedThenBlue(transition);
+                    Gpu.Frame(timeline, 1.2);
+                    int before = Resources();
+                    Gpu.Frame(timeline, 1.4);
+                    Assert.Equal(before, Resources());
+                }
             });
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Seldatec.Grover.GroverScript;
 using Xunit;
@@ -142,6 +143,28 @@ goto !start
             Assert.ThrowsAny<Exception>(() => GVars.EvalAsDouble("nosuchfunction(1)"));
             Assert.ThrowsAny<Exception>(() => GVars.EvalAsDouble("(1 + 2"));
             Assert.ThrowsAny<Exception>(() => GVars.EvalAsDouble("1 +* 2"));
+        }
+
+        [Fact]
+        public void NumbersReadAPointUnderACommaCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                GVars.Add("Half", "0.5");
+                Assert.Equal(0.5, GVars.EvalAsDouble("half"));
+                Assert.InRange(GVars.EvalAsDouble("$random"), 0, 1);
+                Assert.Equal(new[] { new Vector2(0, 0), new Vector2(0.5f, 1), new Vector2(1, 2) },
+                    Node("d=([i=0->1;step 0.5;i],[i=0->1;step 0.5;i*2])").GetDatasetAsVector2("d"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
     }
 }
