@@ -1,4 +1,5 @@
-using System.Collections;
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -98,12 +99,18 @@ namespace Grover.Tests
         }
 
         /// <summary>
-        /// The graphics resources the device keeps track of: one SpriteBatch adds several.
+        /// The SpriteBatches that are still reachable and not disposed, among the resources the
+        /// device keeps track of.
         /// </summary>
-        static int Resources()
+        static int LiveSpriteBatches()
         {
-            FieldInfo field = typeof(GraphicsDevice).GetField("_resources", BindingFlags.NonPublic | BindingFlags.Instance);
-            return ((IList)field.GetValue(Gpu.Manager.GraphicsDevice)).Count;
+            GraphicsDevice device = Gpu.Manager.GraphicsDevice;
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var resources = (List<WeakReference>)typeof(GraphicsDevice).GetField("_resources", flags).GetValue(device);
+            lock (typeof(GraphicsDevice).GetField("_resourcesLock", flags).GetValue(device))
+            {
+                return resources.Count(r => r.Target is SpriteBatch batch && !batch.IsDisposed);
+            }
         }
 
         [Fact]
@@ -111,21 +118,18 @@ namespace Grover.Tests
         {
             Gpu.Run(() =>
             {
-                foreach (string effect in new[] { "effect fxrender", "effect fxwiggle\nspeed=1\namplitude-x=60\nradians-x=6", "effect fxflip", "effect fxblurbloom" })
+                foreach (var timeline in new[] { Square("effect fxrender"), Square("effect fxwiggle\nspeed=1\namplitude-x=60\nradians-x=6"),
+                    Square("effect fxflip"), Square("effect fxblurbloom"), RedThenBlue("effect fxcrossfade"), RedThenBlue("effect fxradialblur"),
+                    RedThenBlue("effect fxshader\nfx=transitionPostProcess\ntexturefilename=mask") })
                 {
-                    var timeline = Square(effect);
-                    Gpu.Frame(timeline, 0.1);
-                    int before = Resources();
-                    Gpu.Frame(timeline, 0.2);
-                    Assert.Equal(before, Resources());
-                }
-                foreach (string transition in new[] { "effect fxcrossfade", "effect fxradialblur", "effect fxshader\nfx=transitionPostProcess\ntexturefilename=mask" })
-                {
-                    var timeline = RedThenBlue(transition);
                     Gpu.Frame(timeline, 1.2);
-                    int before = Resources();
+                    // A collection would let a lost SpriteBatch drop out of the count.
+                    Assert.True(GC.TryStartNoGCRegion(64 << 20));
+                    int before = LiveSpriteBatches();
                     Gpu.Frame(timeline, 1.4);
-                    Assert.Equal(before, Resources());
+                    int after = LiveSpriteBatches();
+                    GC.EndNoGCRegion();
+                    Assert.Equal(before, after);
                 }
             });
         }
