@@ -63,8 +63,8 @@ namespace Seldatec.Grover
                 // Times are divided by 1,000,000 before display. For example, a Time of 12,500,000
                 // shows as 12.
                 string strOut = "**GROVER-DEBUG**\n"
-                    + "DemoTime: " + (PseudoGameTime.Time / (long)1000000).ToString() + "\n"
-                    + "SceneTime: " + ((PseudoGameTime.Time / (long)1000000) - (SceneTime / (long)1000000)).ToString() + "\n"
+                    + "DemoTime: " + (PseudoGameTime.Time / TimeLine.TimelineMultiplier).ToString() + "\n"
+                    + "SceneTime: " + ((PseudoGameTime.Time / TimeLine.TimelineMultiplier) - (SceneTime / TimeLine.TimelineMultiplier)).ToString() + "\n"
                     + "Elapsed: " + elapsed.Minutes + ":" + elapsed.Seconds + ":" + elapsed.Milliseconds
                     + "\n------------------------\nScenes: " + CurrentScene + "\n------------------------\n" + dbgString;
                 Vector2 size = m_dbgFont.MeasureString(strOut);

@@ -113,7 +113,7 @@ namespace Seldatec.Grover.Effects
             else if (exists)
             {
                 (s as ImageSprite).Texture = texture;
-                (s as ImageSprite).Location = Position;
+                s.Location = Position;
             }
             else
             {

@@ -69,9 +69,9 @@ namespace Seldatec.Grover.Effects
 
             numberOfParticles = GSParams.GetValueAsInt("count");
             particleDistance = GSParams.GetValueAsFloat("density");
-            // Script age is multiplied by 1000000 to match clock.TimeElapsed units. Each particle
-            // later gets a random fraction of this value.
-            particleMaxAge = GSParams.GetValueAsFloat("age") * 1000000.0f;
+            // Script age is multiplied by TimelineMultiplier to match clock.TimeElapsed units. Each
+            // particle later gets a random fraction of this value.
+            particleMaxAge = GSParams.GetValueAsFloat("age") * TimeLine.TimelineMultiplier;
             if (GSParams.HasParameter("rotation"))
             {
                 rotationAmount = GSParams.GetValueAsFloat("rotation");

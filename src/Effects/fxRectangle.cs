@@ -118,7 +118,7 @@ namespace Seldatec.Grover.Effects
                 if (doUpdate == true)
                 {
                     ((ImageSprite)s).Texture = t;
-                    ((ImageSprite)s).Location = pos;
+                    s.Location = pos;
                 }
                 else s = new ImageSprite(t, pos);
             }

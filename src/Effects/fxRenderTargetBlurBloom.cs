@@ -90,7 +90,7 @@ namespace Seldatec.Grover.Effects
             shader.Parameters["BloomIntensity"].SetValue(BloomIntensity);
             shader.Parameters["OriginalIntensity"].SetValue(OriginalIntensity);
             shader.Parameters["BloomSaturation"].SetValue(BloomSaturation);
-            shader.Parameters["OriginalSaturation"].SetValue((OriginalSaturation));
+            shader.Parameters["OriginalSaturation"].SetValue(OriginalSaturation);
 
             // The pass is applied after Begin so it takes the place of SpriteBatch's default
             // shader for this draw.

@@ -56,7 +56,7 @@ namespace Seldatec.Grover.Effects
             shader.Parameters["fFadeAmount"].SetValue(clock.RatioComplete);
             // The current render target is bound as the shader's second texture, while the
             // alternate target is drawn as the main one.
-            shader.Parameters["ColorMap2"].SetValue((Texture)Graphics.GetCurrentRenderTarget());
+            shader.Parameters["ColorMap2"].SetValue(Graphics.GetCurrentRenderTarget());
             // The pass is applied after Begin in Immediate mode, so it stays in force for the Draw
             // below.
             shader.CurrentTechnique.Passes[0].Apply();

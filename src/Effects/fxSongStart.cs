@@ -17,7 +17,7 @@ namespace Seldatec.Grover.Effects
             // ".wma" is appended to the script file name, which must sit beside the executable's
             // working directory.
             Uri uri = new Uri(System.IO.Path.Combine(Environment.CurrentDirectory, GSParams.GetValue("filename") + ".wma"));
-            m_song = Song.FromUri(GSParams.GetValue("filename"), (uri));
+            m_song = Song.FromUri(GSParams.GetValue("filename"), uri);
         }
 
         public override void Start(EffectClock clock)

@@ -102,7 +102,7 @@ namespace Seldatec.Grover.Effects
 					if (update)
 					{
 						((ImageSprite)this.s).Texture = t;
-						((ImageSprite)this.s).Location = pos;
+						this.s.Location = pos;
 					}
 					else
 					{

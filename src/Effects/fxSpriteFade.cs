@@ -58,7 +58,7 @@ namespace Seldatec.Grover.Effects
             {
                 // The script delay is multiplied by 500,000 time units. For example, delay=4 gives
                 // 2,000,000.
-                delay = ((long)GSParams.GetValueAsLong("delay")) * (long)500000;
+                delay = GSParams.GetValueAsLong("delay") * 500000;
             }
             else
             {
@@ -134,7 +134,7 @@ namespace Seldatec.Grover.Effects
                     nextTick = nextTick + delay;
                     // The ratio runs from 0 to 1. For example, with steps=4 the sequence is 0,
                     // 0.25, 0.5, 0.75, 1.
-                    sp.Tint = Color.Lerp(startColor, endColor, ((float)currentStep / (float)steps));
+                    sp.Tint = Color.Lerp(startColor, endColor, (float)currentStep / steps);
                 }
             }
         }

@@ -135,11 +135,11 @@ namespace Seldatec.Grover.Effects
 
 				if (smoothStep)
 				{
-					newPos = Vector2.SmoothStep(lastPos, nextPos, (float)currentStep / (float)steps);
+					newPos = Vector2.SmoothStep(lastPos, nextPos, (float)currentStep / steps);
 				}
 				else
 				{
-					newPos = Vector2.Lerp(lastPos, nextPos, (float)currentStep / (float)steps);
+					newPos = Vector2.Lerp(lastPos, nextPos, (float)currentStep / steps);
 				}
 			}
 			

@@ -150,11 +150,11 @@ namespace Seldatec.Grover.Effects
 
                     if (smoothStep == true)
                     {
-                        incrementPos = Vector2.SmoothStep(startPos, endPos, ((float)currentStep) / (float)steps);
+                        incrementPos = Vector2.SmoothStep(startPos, endPos, (float)currentStep / steps);
                     }
                     else
                     {
-                        incrementPos = Vector2.Lerp(startPos, endPos, ((float)currentStep) / (float)steps);
+                        incrementPos = Vector2.Lerp(startPos, endPos, (float)currentStep / steps);
                     }
                 }
             }

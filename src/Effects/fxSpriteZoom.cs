@@ -187,11 +187,11 @@ namespace Seldatec.Grover.Effects
                     if (smoothStep)
                     {
                         // Stepped ratio example: steps=4 gives 0, 0.25, 0.5, 0.75, 1.0.
-                        s.Scale = Vector2.SmoothStep(startScale, endScale, (float)currentStep / (float)steps);
+                        s.Scale = Vector2.SmoothStep(startScale, endScale, (float)currentStep / steps);
                     }
                     else
                     {
-                        s.Scale = Vector2.Lerp(startScale, endScale, (float)currentStep / (float)steps);
+                        s.Scale = Vector2.Lerp(startScale, endScale, (float)currentStep / steps);
                     }
                 }
             }

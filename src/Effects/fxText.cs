@@ -111,7 +111,7 @@ namespace Seldatec.Grover.Effects
                     (s as TextSprite).Text = text;
                     (s as TextSprite).Font = font;
                     (s as TextSprite).Spacing = spacing;
-                    (s as TextSprite).Location = Position;
+                    s.Location = Position;
                 }
                 else
                 {

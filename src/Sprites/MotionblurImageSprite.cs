@@ -38,8 +38,8 @@ namespace Seldatec.Grover.Sprites
                 // factor m / (2·i/2.9) is 0 at i = Detail and grows as i falls.
                 for (int i = MotionBlurDetail; i > 0; i--)
                 {
-                    float k = (float)i / (float)MotionBlurDetail;
-                    float m = ((float)MotionBlurDetail - (float)i) / (MotionBlurDetail);
+                    float k = (float)i / MotionBlurDetail;
+                    float m = ((float)MotionBlurDetail - i) / MotionBlurDetail;
                     // For example, with Detail=4 and i=2, m = 0.5 and the factor is 0.5 / 1.379,
                     // about 0.36.
                     Color sampleColor = Color.Multiply(this.Tint, m / (2f * (i / 2.9f)));

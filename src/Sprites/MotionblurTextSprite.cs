@@ -42,9 +42,9 @@ namespace Seldatec.Grover.Sprites
                 // the old spot with alpha 0.
                 for (int trail = MotionBlurDetail; trail > 0; trail--)
                 {
-                    float scale = ((float)trail / (float)MotionBlurDetail);
+                    float scale = (float)trail / MotionBlurDetail;
 
-                    float a = ((float)MotionBlurDetail - ((float)trail)) / (float)MotionBlurDetail;
+                    float a = ((float)MotionBlurDetail - trail) / MotionBlurDetail;
                     Color trailColor = Color.Multiply(Tint, a / (2 * (trail / 2.9f)));
 
                     Vector2 blurPos = Vector2.Lerp(Location, lastPlot, scale);
