@@ -50,7 +50,7 @@ namespace Seldatec.Grover
         {
             if (Enabled == true)
             {
-                Color m_debugColor = Color.White;
+                Color debugColor = Color.White;
                 // The log is copied first, so the string is built from a snapshot and not from the
                 // live list.
                 string[] arr = dbgText.ToArray();
@@ -75,7 +75,7 @@ namespace Seldatec.Grover
                 // margin around text drawn at (5,5).
                 m_dbgBatch.Draw(box, new Rectangle(0, 0, (int)size.X + 10, (int)size.Y + 10)
                 , new Color(0f, 0f, 0f, 0.5f));
-                m_dbgBatch.DrawString(m_dbgFont, strOut, new Vector2(5, 5), m_debugColor);
+                m_dbgBatch.DrawString(m_dbgFont, strOut, new Vector2(5, 5), debugColor);
                 m_dbgBatch.End();
             }
         }

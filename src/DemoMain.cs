@@ -19,10 +19,10 @@ namespace Seldatec.Grover
 		/// <summary>
 		/// Main constructor
 		/// </summary>
-		public DemoMain(string filename)
+		public DemoMain(string folder)
 		{
 			graphics = new GraphicsDeviceManager(this);
-			baseDir = filename;
+			baseDir = folder;
 			Content.RootDirectory = System.IO.Path.Combine(baseDir, "Content");
 
 			// A failing timeline load leaves script null, which makes Initialize exit.

@@ -14,17 +14,17 @@ namespace Seldatec.Grover
 	/// </summary>
 	public class TimeScene : System.IDisposable
 	{
-		List<EffectBase> m_e = new List<EffectBase>();
+		List<EffectBase> m_events = new List<EffectBase>();
 
 		public List<EffectBase> Events
 		{
-			get { return m_e; }
+			get { return m_events; }
 		}
 
-		SpriteTable m_s = new SpriteTable();
+		SpriteTable m_sprites = new SpriteTable();
 		public Sprites.SpriteTable Sprites
 		{
-			get { return m_s; }
+			get { return m_sprites; }
 		}
 
 		public GGraphics Graphics
@@ -193,7 +193,7 @@ namespace Seldatec.Grover
 
 		public void Dispose()
 		{
-			foreach (EffectBase e in this.m_e)
+			foreach (EffectBase e in this.m_events)
 			{
 				if (e != null)
 				{

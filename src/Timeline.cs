@@ -19,7 +19,7 @@ namespace Seldatec.Grover
 
         private ContentManager m_content;
         private GGraphics m_graphics;
-        private GScript m_gs;
+        private GScript m_script;
         private int m_scenePointer;
 
         private List<TimeScene> m_scenes = new List<TimeScene>();
@@ -32,7 +32,7 @@ namespace Seldatec.Grover
         {
             m_content = content;
             m_graphics = graphics;
-            m_gs = script;
+            m_script = script;
         }
 
         public void Reset()
@@ -49,8 +49,8 @@ namespace Seldatec.Grover
         {
             var factory = new EffectFactory(m_graphics, m_content);
 
-            Debug.Enabled = m_gs.DebugEnable;
-            Debug.Verbose = m_gs.DebugVerbose;
+            Debug.Enabled = m_script.DebugEnable;
+            Debug.Verbose = m_script.DebugVerbose;
 
             // Setup all scenes
             int count = 1;
@@ -60,7 +60,7 @@ namespace Seldatec.Grover
 
             m_scenePointer = 0;
 
-            foreach (var scene in m_gs.Scenes)
+            foreach (var scene in m_script.Scenes)
             {
                 //reset scenes if scene label (beginning with !) encountered
                 if (!string.IsNullOrWhiteSpace(scene.Label) && scene.Label.StartsWith("!"))

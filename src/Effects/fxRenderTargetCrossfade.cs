@@ -44,10 +44,10 @@ namespace Seldatec.Grover.Effects
         public override void PostProcess(EffectClock clock)
         {
             //Post Process Effect sample - its a Crossfade shader
-            SpriteBatch m_building = new SpriteBatch(Graphics.GraphicsDevice);
+            SpriteBatch batch = new SpriteBatch(Graphics.GraphicsDevice);
 
             //Build Graphic
-            m_building.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+            batch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
 
             //Config the shader
             shader.CurrentTechnique = shader.Techniques[0];
@@ -62,11 +62,11 @@ namespace Seldatec.Grover.Effects
             shader.CurrentTechnique.Passes[0].Apply();
 
             //Draw from buffer to back buffer using the shader
-            m_building.Draw(Graphics.GetAlternateRenderTarget(),
+            batch.Draw(Graphics.GetAlternateRenderTarget(),
             new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
-            m_building.End();
-            m_building.Dispose();
+            batch.End();
+            batch.Dispose();
         }
     }
 }

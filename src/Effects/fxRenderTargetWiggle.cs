@@ -150,10 +150,10 @@ namespace Seldatec.Grover.Effects
 
         public override void PostProcess(EffectClock clock)
         {
-            SpriteBatch m_building = new SpriteBatch(Graphics.GraphicsDevice);
+            SpriteBatch batch = new SpriteBatch(Graphics.GraphicsDevice);
 
             //Build Graphic
-            m_building.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
+            batch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
 
             //Config the shader
             shader.CurrentTechnique = shader.Techniques[0];
@@ -168,11 +168,11 @@ namespace Seldatec.Grover.Effects
             shader.CurrentTechnique.Passes[0].Apply();
 
             //Draw from buffer to back buffer using the shader
-            m_building.Draw(Graphics.GetCurrentRenderTarget(),
+            batch.Draw(Graphics.GetCurrentRenderTarget(),
             new Rectangle(0, 0, Graphics.Width, Graphics.Height), Color.White);
 
-            m_building.End();
-            m_building.Dispose();
+            batch.End();
+            batch.Dispose();
         }
     }
 }

@@ -54,13 +54,13 @@ namespace Seldatec.Grover.Sprites
             LinkedListNode<SpriteBase> current = ll_sprites.First;
             // The sprite is looked up by id first, so an unknown id throws before the list is
             // changed.
-            SpriteBase B = d_sprites[id];
+            SpriteBase sprite = d_sprites[id];
 
             // This loop assumes the list is not empty. If it is, current starts as null and the
             // first Value access throws.
             while (finished == false)
             {
-                if (current.Value.Equals(B) != true)
+                if (current.Value.Equals(sprite) != true)
                 {
                     current = current.Next;
                 }
@@ -69,7 +69,7 @@ namespace Seldatec.Grover.Sprites
                     // The node is removed before the sprite is re-added at the end, so the sprite
                     // appears in the list only once.
                     ll_sprites.Remove(current);
-                    ll_sprites.AddLast(B);
+                    ll_sprites.AddLast(sprite);
                     finished = true;
                 }
                 // If the sprite is not in the list, the walk stops at the end and nothing is
@@ -85,18 +85,18 @@ namespace Seldatec.Grover.Sprites
         {
             bool finished = false;
             LinkedListNode<SpriteBase> current = ll_sprites.First;
-            SpriteBase B = d_sprites[id];
+            SpriteBase sprite = d_sprites[id];
 
             while (finished == false)
             {
-                if (current.Value.Equals(B) != true)
+                if (current.Value.Equals(sprite) != true)
                 {
                     current = current.Next;
                 }
                 else
                 {
                     ll_sprites.Remove(current);
-                    ll_sprites.AddFirst(B);
+                    ll_sprites.AddFirst(sprite);
                     finished = true;
                 }
                 if (current == null) finished = true;
@@ -110,11 +110,11 @@ namespace Seldatec.Grover.Sprites
         public void Render(SpriteBatch batch)
         {
             // Sprites are drawn in list order, so later entries are painted over earlier ones.
-            foreach (SpriteBase SB in ll_sprites)
+            foreach (SpriteBase sprite in ll_sprites)
             {
-                if (SB.Visible == true)
+                if (sprite.Visible == true)
                 {
-                    SB.Render(batch);
+                    sprite.Render(batch);
                 }
             }
         }
