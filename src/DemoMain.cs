@@ -117,9 +117,8 @@ namespace Seldatec.Grover
 			}
 
 			//reset
-			KeyboardState state2 = Keyboard.GetState();
 			// Tab rewinds the pseudo clock to zero and replays the timeline from the start.
-			if (state2.IsKeyDown(Keys.Tab))
+			if (state.IsKeyDown(Keys.Tab))
 			{
 				ResetElapsedTime();
 				timeline.Reset();
@@ -128,7 +127,7 @@ namespace Seldatec.Grover
 			}
 
 			//pause
-			if(!Keyboard.GetState().IsKeyDown(Keys.Space))
+			if(!state.IsKeyDown(Keys.Space))
 			{
 				PseudoGameTime.Update(gameTime);
 			}

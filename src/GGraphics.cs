@@ -45,7 +45,7 @@ namespace Seldatec.Grover
         {
             // Flips which of the two targets counts as current; the alternate is always the other
             // one.
-            m_targetIndex = m_targetIndex ? false : true;
+            m_targetIndex = !m_targetIndex;
         }
 
         public RenderTarget2D GetCurrentRenderTarget()

@@ -75,8 +75,8 @@ namespace Seldatec.Grover.Effects
 		public override void Start(EffectClock clock)
 		{
 			SpriteBase s = Sprites[id];
-			originalPos = new Vector2(s.Location.X, s.Location.Y);
-			lastPos = new Vector2(s.Location.X, s.Location.Y);
+			originalPos = s.Location;
+			lastPos = s.Location;
 			nextPos = GetNextJump();
 			currentStep = 0;
 			nextTick = this.delay;

@@ -98,12 +98,8 @@ namespace Seldatec.Grover.Effects
             if ((startCentered == true) || (endCentered == true))
             {
                 #region Center sprite
-                var centerSprite = this.Sprites[id];
-
-                var centerPos = new Vector2(0, 0);
-
                 Viewport vp = Graphics.GraphicsDevice.Viewport;
-                centerPos = new Vector2(vp.Width/2, Graphics.GraphicsDevice.Viewport.Height / 2);
+                var centerPos = new Vector2(vp.Width / 2, vp.Height / 2);
 
                 if (startCentered == true) startPos = centerPos;
                 if (endCentered == true) endPos = centerPos;
