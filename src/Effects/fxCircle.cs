@@ -28,7 +28,7 @@ namespace Seldatec.Grover.Effects
         {
             int blurframes = 0;
             int blurdelay = 0;
-            bool blurbool = false;
+            bool hasBlur = false;
             Color tint = Color.White;
             if (GSParams.HasParameter("color"))
             {
@@ -62,7 +62,7 @@ namespace Seldatec.Grover.Effects
             }
             if (GSParams.HasParameter("blur"))
             {
-                blurbool = GSParams.GetValueAsBoolean("blur");
+                hasBlur = GSParams.GetValueAsBoolean("blur");
             }
 
             bool exists = false;
@@ -93,7 +93,7 @@ namespace Seldatec.Grover.Effects
 
             texture.SetData(colors);
 
-            if ((blurframes > 0) && blurbool != false)
+            if ((blurframes > 0) && hasBlur != false)
             {
                 if (exists && s is MotionblurImageSprite)
                 {

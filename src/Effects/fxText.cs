@@ -29,7 +29,7 @@ namespace Seldatec.Grover.Effects
         {
             int blurframes = 0;
             int blurdelay = 0;
-            bool blurbool = false;
+            bool hasBlur = false;
             Color tint = Color.White;
             if (GSParams.HasParameter("color"))
             {
@@ -59,7 +59,7 @@ namespace Seldatec.Grover.Effects
             }
             if (GSParams.HasParameter("blur"))
             {
-                blurbool = GSParams.GetValueAsBoolean("blur");
+                hasBlur = GSParams.GetValueAsBoolean("blur");
             }
     
             SpriteFont font = null;
@@ -87,7 +87,7 @@ namespace Seldatec.Grover.Effects
 
                 // Motion blur needs both blur-frames > 0 and blur=true. Otherwise a plain
                 // TextSprite is used, and spacing applies only to that kind.
-                if((blurframes > 0) && (blurbool != false))
+                if((blurframes > 0) && (hasBlur != false))
                 {
                     if (exists && s is MotionblurTextSprite)
                     {

@@ -421,15 +421,15 @@ namespace Seldatec.Grover.GroverScript
         /// </summary>
         public override string  ToString()
         {
-            Dictionary<string, string>.Enumerator _i = m_Commands.GetEnumerator();
+            Dictionary<string, string>.Enumerator command = m_Commands.GetEnumerator();
             string dbg = "";
 
-            while (_i.MoveNext() == true)
+            while (command.MoveNext() == true)
             {
                 // Entries are listed in dictionary enumeration order, one "key=value" per line.
-                dbg += _i.Current.Key + "=" + _i.Current.Value + "\n";
+                dbg += command.Current.Key + "=" + command.Current.Value + "\n";
             }
-            _i.Dispose();
+            command.Dispose();
             return dbg;            
         }
     }
